@@ -1,6 +1,5 @@
 using DraftingExtensions;
 using SolidWorks.Interop.swconst;
-using SwToolkit;
 
 namespace DiffTool
 {

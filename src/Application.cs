@@ -18,6 +18,10 @@ namespace DiffTool
         /// </summary>
         public SolidWorks.Interop.sldworks.SldWorks App;
         /// <summary>
+        /// The license client.
+        /// </summary>
+        public DraftingExtensions.License LicenseInstance;
+        /// <summary>
         /// An instance of <see cref="SymbolFormatter"/>.
         /// </summary>
         public static Dictionary<string, SymbolFormatter> Formatter;

@@ -888,7 +888,7 @@ namespace DiffTool
     /// <param name="DefaultValue">The default value for the given dimension.</param>
     /// <param name="Extension">SolidWorks document extension.</param>
     /// <param name="ChamferType">Chamfer type.</param>
-    public DimensionValue(DisplayDimension DisplayDimensionReference, Dimension DimensionReference, object DefaultValue,
+    public DimensionValue(DisplayDimension DisplayDimensionReference, SolidWorks.Interop.sldworks.Dimension DimensionReference, object DefaultValue,
         ModelDocExtension Extension, int ChamferType)
         : base(DefaultValue)
     {

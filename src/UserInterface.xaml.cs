@@ -17,6 +17,7 @@ namespace DiffTool
         }
 
         public SldWorks App;
+        public License LicenseInstance;
         public SolidWorks.Interop.sldworks.Annotation SelectedAnnotation;
         public SketchBlockInstance SelectedInstance;
 
