@@ -351,9 +351,7 @@ namespace DiffTool
                 // This check allows the user to use the add-in on non-layout review sheets.
                 if (!Objects.ContainsKey(SheetName))
                 {
-                    // The Sheet object is built from the sheet that was active on entry, not from
-                    // SheetReference. Every sheet entry therefore wraps the same sheet.
-                    Objects.Add(SheetName, new Sheet(CurrentSheetReference));
+                    Objects.Add(SheetName, new Sheet(SheetReference));
                 }
                 // TitleBlockNotes builds up across sheets, so the title block notes of earlier
                 // sheets stay flagged on later sheets.

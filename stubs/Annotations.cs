@@ -155,7 +155,10 @@ namespace SolidWorks.Interop.sldworks
 
         public bool IsHoleCallout() => HoleCallout;
 
-        public Dimension GetDimension2(int Index) => Dimensions[Index];
+        /// <summary>
+        /// A chamfer's dimension by index; a dimension with a single value answers it for any index.
+        /// </summary>
+        public Dimension GetDimension2(int Index) => Dimensions[Math.Min(Index, Dimensions.Length - 1)];
 
         public string GetText(int WhichText) => Text[WhichText];
 
@@ -182,7 +185,7 @@ namespace SolidWorks.Interop.sldworks
     }
 
     /// <summary>
-    /// A model dimension: its value in metres or radians, and its tolerance.
+    /// A model dimension: its value in the document's units, and its tolerance in metres or radians.
     /// </summary>
     public class Dimension
     {

@@ -2,7 +2,7 @@ using SolidWorks.Interop.sldworks;
 using SolidWorks.Interop.swconst;
 using Xunit;
 
-namespace DiffTool.Tests
+namespace DiffToolTests
 {
     public class ConnectTests
     {
@@ -12,7 +12,7 @@ namespace DiffTool.Tests
             Files.InstallSymbols();
             DrawingDoc Drawing = new() { PathName = "Bracket.SLDDRW" };
             SldWorks App = new() { IActiveDoc2 = Drawing };
-            Application AddIn = new();
+            DiffTool.Application AddIn = new();
             try
             {
                 Assert.True(AddIn.ConnectToSW(App, 7));
@@ -35,6 +35,7 @@ namespace DiffTool.Tests
             finally
             {
                 Assert.True(AddIn.DisconnectFromSW());
+                File.Delete(Files.Symbols);
             }
         }
 
@@ -43,7 +44,7 @@ namespace DiffTool.Tests
         {
             File.Delete(Files.Symbols);
             SldWorks App = new() { IActiveDoc2 = new DrawingDoc() };
-            Application AddIn = new();
+            DiffTool.Application AddIn = new();
 
             Assert.False(AddIn.ConnectToSW(App, 7));
             Assert.Equal(["DiffTool.Application error code 0x13: DiffTool.Application.GetSymbols error code 0x1: " +
