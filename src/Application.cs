@@ -477,16 +477,15 @@ namespace DiffTool
                 // Add in summary instances to the changelog.
                 foreach(KeyValuePair<string, SummaryInstance> SummaryInstance in SummaryInstances)
                 {
-                    // A count of one uses the Replacement word as it is. Otherwise "s" is added
-                    // after a trailing 'e' and "es" in all other cases. Example: "note" becomes
-                    // "notes" and "box" becomes "boxes". An empty Replacement with more than one
-                    // occurrence would throw at [^1].
+                    // A count of one uses the Replacement word as it is. Otherwise "es" is added
+                    // after a trailing s, x, ch or sh and "s" in all other cases. Example: "note"
+                    // becomes "notes" and "box" becomes "boxes".
                     if(SummaryInstance.Value.Occurrences == 1)
                     {
                         Changelog += " " + SummaryInstance.Value.FormatString.Replace("%s", 
                             SummaryInstance.Value.Replacement);
                     }
-                    else if (SummaryInstance.Value.Replacement[^1] == 'e')
+                    else if (!new[] { "s", "x", "ch", "sh" }.Any(SummaryInstance.Value.Replacement.EndsWith))
                     {
                         Changelog += " " + SummaryInstance.Value.FormatString.Replace("%s", 
                             SummaryInstance.Value.Replacement + "s");

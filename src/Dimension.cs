@@ -542,10 +542,14 @@ namespace DiffTool
             foreach (System.Collections.Generic.KeyValuePair<string, DimensionVariable> CurrentCallout in
                 Current)
             {
-                // Keys present in both dictionaries are always passed to Differences.Add, equal or
-                // not; filtering equal values is left to DiffObject.
+                // Keys present in both dictionaries are passed to Differences.Add only when their
+                // values differ.
                 if (Previous.ContainsKey(CurrentCallout.Key))
                 {
+                    if (CurrentCallout.Value.Equals(Previous[CurrentCallout.Key]))
+                    {
+                        continue;
+                    }
                     Differences.Add(CurrentCallout.Key, CurrentCallout.Key.ToLower(), Name,
                         (object)CurrentCallout.Value, Previous[CurrentCallout.Key]);
                 }

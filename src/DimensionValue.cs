@@ -724,11 +724,12 @@ namespace DiffTool
           FormattedMinimumValue = CheckForLeadingZero(UnroundedMinimumValue.ToString("F" + TolerancePrecision.ToString(), CultureInfo.InvariantCulture), LeadingZeroOption) + BonusUnitString;
         }
 
-        // The signs are added after formatting, and the formatters keep a minus on their own, so
-        // the sign checks read the numeric values. The + goes on zero as well.
-        if (UnroundedMaximumValue < 0) FormattedMaximumValue = "-" + FormattedMaximumValue;
+        // The signs are added after formatting. Some formatters keep a minus and others drop it, so
+        // a kept minus is trimmed and the sign checks read the numeric values. The + goes on zero
+        // as well.
+        if (UnroundedMaximumValue < 0) FormattedMaximumValue = "-" + FormattedMaximumValue.TrimStart('-');
         else FormattedMaximumValue = "+" + FormattedMaximumValue;
-        if (UnroundedMinimumValue < 0) FormattedMinimumValue = "-" + FormattedMinimumValue;
+        if (UnroundedMinimumValue < 0) FormattedMinimumValue = "-" + FormattedMinimumValue.TrimStart('-');
         else FormattedMinimumValue = "+" + FormattedMinimumValue;
 
         Text = $"{FormattedDefaultValue} {FormattedMaximumValue}/{FormattedMinimumValue}";
@@ -842,10 +843,11 @@ namespace DiffTool
       if (CalloutVariableReference.Type == 1)
       {
         // Units indexes both the name table and the scaling table. Length values are scaled from
-        // meters, so 0.0254 × 39.37 gives about 1.000 in.
+        // meters, so 0.0254 × 39.37 gives about 1.000 in. The scaled value is rounded like the
+        // base constructor's, so that it equals its read-back value.
         this.Units = LengthUnits[Units];
         Scaling = _LengthScaling[Units];
-        this.DefaultValue = (double)DefaultValue * Scaling;
+        this.DefaultValue = Math.Round((double)DefaultValue * Scaling, DoubleConverter.Digits);
       }
       else
       {

@@ -151,8 +151,10 @@ namespace DiffTool
                     // 2, 3.
                     Symbol = Sequences[SequenceIndex].Format(Sequences[SequenceIndex].Index(i));
                 }
-                ParagraphList.Add(new Paragraph(FirstLineIndent, Indent, Symbol,
-                    Application.FormatString(Paragraphs.GetText(true))));
+                // The indents are rounded like the other doubles taken from the drawing, so that
+                // they equal their read-back values.
+                ParagraphList.Add(new Paragraph(Math.Round(FirstLineIndent, DoubleConverter.Digits), Math.Round(Indent, DoubleConverter.Digits),
+                    Symbol, Application.FormatString(Paragraphs.GetText(true))));
             }
             // The third pass works on the symbols already built. Bullets and empty symbols are
             // skipped and do not reset the current level.

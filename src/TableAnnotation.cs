@@ -141,7 +141,7 @@ namespace DiffTool
             {
                 TableAnnotation.CurrentHeaderPosition = this.HeaderPosition;
                 TableAnnotation.PreviousHeaderPosition = Previous.HeaderPosition;
-                Result.Add("Table", string.Empty, Name, Previous, Previous.Table);
+                Result.Add("Table", string.Empty, Name, this.Table, Previous.Table);
             }
 
             return Result;

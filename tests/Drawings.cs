@@ -15,6 +15,7 @@ namespace DiffToolTests
         public Paragraphs NoteParagraphs = new();
         public DisplayDimension Linear = new() { Type2 = (int)swDimensionType_e.swLinearDimension, Units = 0 };
         public Gtol Frame = new();
+        public DisplayDimension Callout = new() { HoleCallout = true };
         public SolidWorks.Interop.sldworks.TableAnnotation Table = new()
         {
             Title = "PARTS", Cells = new[,] { { "ITEM", "QTY" }, { "1", "2" }, { "2", "4" } }
@@ -65,12 +66,12 @@ namespace DiffToolTests
                 Type2 = (int)swDimensionType_e.swChamferDimension, ChamferLengthUnits = 0, ChamferAngleUnits = 0,
                 Dimensions = [new SolidWorks.Interop.sldworks.Dimension { Value = 45 }, new SolidWorks.Interop.sldworks.Dimension { Value = 1 }]
             }));
-            DisplayDimension Callout = new() { HoleCallout = true, CalloutVariables =
+            Callout.CalloutVariables =
             [
                 new CalloutLengthVariable { UserReadableVariableName = "Hole Dia.", VariableName = "hw-diam", Length = 0.0127, Precision = 2 },
                 new CalloutAngleVariable { UserReadableVariableName = "CSK Angle", VariableName = "hw-cskang", Angle = 82.5 },
                 new CalloutStringVariable { UserReadableVariableName = "Hole End", VariableName = "hw-end", String = "THRU ALL" }
-            ] };
+            ];
             Callout.Text[5] = "<MOD-DIAM><hw-diam> <HOLE-CSINK> X <hw-cskang>, <hw-end>";
             View1.Add(new Annotation(swAnnotationType_e.swDisplayDimension, "HoleCallout1", Callout));
             Frame.Frames.Add(new GtolFrame
@@ -109,15 +110,29 @@ namespace DiffToolTests
         public static Paragraphs Plain(string Text) => new() { Items = [new ParagraphFormat { Text = Text }] };
 
         /// <summary>
-        /// Loads the add-in and runs Save State as the host does, behind the refusing licence, and
-        /// reads the state file back with the options that SaveState writes it with, or null when
-        /// there is none; the files are deleted.
+        /// Loads the add-in as the host does, behind the refusing licence, and runs a job with it.
         /// </summary>
-        public Dictionary<string, DiffTool.DrawingObject> SaveState()
+        private T WithAddIn<T>(Func<DiffTool.Application, T> Job)
         {
             Files.InstallSymbols();
-            DiffTool.Application AddIn = new();
-            AddIn.ConnectToSW(App, 1);
+            try
+            {
+                DiffTool.Application AddIn = new();
+                AddIn.ConnectToSW(App, 1);
+                return Job(AddIn);
+            }
+            finally
+            {
+                File.Delete(Files.Symbols);
+            }
+        }
+
+        /// <summary>
+        /// Runs Save State and reads the state file back with the options that SaveState writes it
+        /// with, or null when there is none; the file is deleted.
+        /// </summary>
+        public Dictionary<string, DiffTool.DrawingObject> SaveState() => WithAddIn(AddIn =>
+        {
             string StateFile = Files.State(Path.GetFileNameWithoutExtension(Doc.PathName));
             try
             {
@@ -128,8 +143,14 @@ namespace DiffToolTests
             finally
             {
                 File.Delete(StateFile);
-                File.Delete(Files.Symbols);
             }
-        }
+        });
+
+        /// <summary>
+        /// The current state as CompareStates takes it, from the add-in's GetState.
+        /// </summary>
+        public Dictionary<string, DiffTool.DrawingObject> GetState() => WithAddIn(AddIn =>
+            (Dictionary<string, DiffTool.DrawingObject>)typeof(DiffTool.Application).GetMethod("GetState",
+                System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(AddIn, null));
     }
 }
