@@ -30,12 +30,11 @@ namespace DiffToolTests
         }
 
         /// <summary>
-        /// Puts the shipped Symbols.json where ConnectToSW reads it, and loads it as ConnectToSW does.
+        /// Puts the shipped Symbols.json where ConnectToSW reads it.
         /// </summary>
         public static void InstallSymbols()
         {
             File.Copy(Path.Combine(AppContext.BaseDirectory, "Symbols.json"), Symbols, true);
-            Application.GetSymbols(Symbols);
         }
     }
 }
