@@ -55,9 +55,6 @@ namespace DiffTool
             Name = Diff.SelectName(Name, "centerline");
 
             diff.Add(base.Compare(otherCenterline, Name, IsVerbose));
-            // Color is compared here rather than in the base comparison, so it is reported under
-            // this object's name.
-            if (Color != otherCenterline.Color) { diff.Add(nameof(Color), "color", Name, Color, otherCenterline.Color); }
             if (Type != otherCenterline.Type) { diff.Add(nameof(Type), "type", Name, Type, otherCenterline.Type); }
             if (Style != otherCenterline.Style) { diff.Add(nameof(Style), "style", Name, Style, otherCenterline.Style); }
             if (Lineweight != otherCenterline.Lineweight) { diff.Add(nameof(Lineweight), "lineweight", Name, Lineweight, otherCenterline.Lineweight); }

@@ -270,15 +270,15 @@ public class Diff
     }
 
     /// <summary>
-    /// Modification 1 reads current values, and any other value reads previous ones. The last
-    /// column is always left out. For frames, empty cells are skipped, and if every cell is
-    /// skipped, removing the trailing two characters cuts into the "[".
+    /// Modification 1 reads current values, and any other value reads previous ones. A frame's
+    /// last column, its composite flag, is left out. For frames, empty cells are skipped, and if
+    /// every cell is skipped, removing the trailing two characters cuts into the "[".
     /// </summary>
     private static string GetRowAsText(List<Diff[]> Table, int RowIndex, int Modification, bool IsGTOL)
     {
         string Text = "[";
 
-        for (int i = 0; i < Table[0].Length - 1; i++)
+        for (int i = 0; i < Table[0].Length - (IsGTOL ? 1 : 0); i++)
         {
             string String = Modification == 1 ? (string)Table[RowIndex][i].CurrentReference : (string)Table[RowIndex][i].PreviousReference;
 
@@ -372,8 +372,8 @@ public class Diff
 
     /// <summary>
     /// Added and changed rows share a running frame number, but removed rows do not advance it, so
-    /// the numbers follow current frame order. A changed row increments before its messages, which
-    /// makes its numbers 1-based, while an added row uses the value before incrementing.
+    /// the numbers follow current frame order. Both increment before their messages, which makes
+    /// the numbers 1-based.
     /// </summary>
     private string GetGTOLDiffText(string Identifier)
     {
@@ -399,8 +399,8 @@ public class Diff
             {
                 // Added row
 
-                Text += $" Added frame {ReferenceNumber} to {Identifier.Remove(Identifier.Length - 7)}.";
                 ReferenceNumber++;
+                Text += $" Added frame {ReferenceNumber} to {Identifier.Remove(Identifier.Length - 7)}.";
             }
             else
             {

@@ -349,9 +349,9 @@ namespace DiffTool
       // Example: "30.51" gives 0.51 × 60 = 30.6 minutes. The .6 is carried into seconds below as
       // 0.6 × 60 = 36, giving 30°30'36".
       double MinuteValue = System.Convert.ToDouble(DecimalValue.Substring(DecimalLocation)) * 60;
-      // Convert.ToInt64 rounds to the nearest whole number, and this rounded count is what is
-      // printed as the minutes.
-      long Minutes = System.Convert.ToInt64(MinuteValue);
+      // The cast truncates to the whole minutes, and this count is what is printed as the
+      // minutes.
+      long Minutes = (long)MinuteValue;
       // The minutes are re-read through their default string form so the fractional part can be
       // split off the same way as the degrees.
       string ProcessedMinuteValue = MinuteValue.ToString();
@@ -553,8 +553,8 @@ namespace DiffTool
 
       double UnroundedDefaultValue, UnroundedMaximumValue, UnroundedMinimumValue;
       // With -1 the raw values go straight to the "F" format strings, which round on their own
-      // when printed.
-      if (RoundDirection == -1)
+      // when printed. A limit dimension still takes the limit branch below.
+      if (RoundDirection == -1 && ToleranceType != "limit")
       {
         UnroundedDefaultValue = (double)DefaultValue;
         UnroundedMaximumValue = MaximumValue;
@@ -647,7 +647,7 @@ namespace DiffTool
       }
 
       // These tolerance types add nothing to the nominal value on the drawing.
-      if (ToleranceType == "none" || ToleranceType == "fit with tolerance only")
+      if (ToleranceType == "none" || ToleranceType == "fit with tolerance only" || ToleranceType == "block" || ToleranceType == "general")
       {
         Text = FormattedDefaultValue;
         return;
@@ -843,19 +843,19 @@ namespace DiffTool
       if (CalloutVariableReference.Type == 1)
       {
         // Units indexes both the name table and the scaling table. Length values are scaled from
-        // meters, so 0.0254 × 39.37 gives about 1.000 in. The scaled value is rounded like the
-        // base constructor's, so that it equals its read-back value.
+        // meters, so 0.0254 × 39.37 gives about 1.000 in.
         this.Units = LengthUnits[Units];
         Scaling = _LengthScaling[Units];
-        this.DefaultValue = Math.Round((double)DefaultValue * Scaling, DoubleConverter.Digits);
       }
       else
       {
-        // In this branch DefaultValue is kept as passed. Scaling is still applied to the
-        // tolerances below.
+        // Angle values are scaled from radians.
         this.Units = AngularUnits[Units];
         Scaling = _AngularScaling[Units];
       }
+      // The scaled value is rounded like the base constructor's, so that it equals its read-back
+      // value.
+      this.DefaultValue = Math.Round((double)DefaultValue * Scaling, DoubleConverter.Digits);
       if (CalloutVariableReference.ToleranceType == (int)swTolType_e.swTolBILAT ||
         CalloutVariableReference.ToleranceType == (int)swTolType_e.swTolLIMIT ||
           CalloutVariableReference.ToleranceType == (int)swTolType_e.swTolSYMMETRIC)

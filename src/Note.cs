@@ -176,11 +176,11 @@ namespace DiffTool
                     }
                     else
                     {
-                        // At the same or a shallower indent, the code pops up to an earlier level.
-                        // When the stack empties the paragraph becomes top level again.
-                        while (ParagraphList[i].FirstLineIndent <= Tmp.FirstLineIndent && NumberingHierarchy.Count > 0)
+                        // At the same or a shallower indent, the levels whose indent is not smaller
+                        // are popped. When the stack empties the paragraph becomes top level again.
+                        while (NumberingHierarchy.Count > 0 && ParagraphList[i].FirstLineIndent <= NumberingHierarchy.Peek().FirstLineIndent)
                         {
-                            Tmp = NumberingHierarchy.Pop();
+                            NumberingHierarchy.Pop();
                         }
                     }
                     if (NumberingHierarchy.Count > 0)

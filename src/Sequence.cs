@@ -93,14 +93,14 @@ namespace DiffTool
                     break;
 
                 case 2:
-                    // The character code is 90 minus the remainder modulo 26, repeated Number / 26
-                    // + 1 times. Number 27 gives code 89, twice.
-                    Result = new string(System.Convert.ToChar(90 - Number % 26), Number / 26 + 1);
+                    // The character code is 65 plus (Number - 1) modulo 26, repeated (Number - 1) /
+                    // 26 + 1 times. Number 27 gives code 65, twice.
+                    Result = new string(System.Convert.ToChar(65 + (Number - 1) % 26), (Number - 1) / 26 + 1);
                     break;
 
                 case 3:
-                    // Same scheme as case 2, counting down from character code 122.
-                    Result = new string(System.Convert.ToChar(122 - Number % 26), Number / 26 + 1);
+                    // Same scheme as case 2, counting from character code 97.
+                    Result = new string(System.Convert.ToChar(97 + (Number - 1) % 26), (Number - 1) / 26 + 1);
                     break;
 
                 case 4:

@@ -18,7 +18,7 @@ namespace DiffTool
         private static string[] _SymbolTypes =
         {
             "basic",
-            "JIS machining required",
+            "machining required",
             "machining prohibited",
             "JIS surface texture 1",
             "JIS surface texture 2",
@@ -26,7 +26,7 @@ namespace DiffTool
             "JIS surface texture 4",
             "JIS machining prohibited",
             "JIS basic",
-            "machining required"
+            "JIS machining required"
         };
 
         /// <summary>

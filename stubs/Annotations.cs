@@ -253,6 +253,9 @@ namespace SolidWorks.Interop.sldworks
     {
         public CalloutAngleVariable() { Type = 2; }
 
+        /// <summary>
+        /// In radians, as its tolerances are.
+        /// </summary>
         public double Angle { get; set; }
     }
 

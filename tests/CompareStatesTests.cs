@@ -43,7 +43,7 @@ namespace DiffToolTests
         {
             Drawing Drawing = new("Bracket.SLDDRW");
             Dictionary<string, DrawingObject> Saved = Drawing.SaveState();
-            Drawing.NoteParagraphs.Items[3].Text = "DEBURR ALL EDGES";
+            Drawing.NoteParagraphs.Items[4].Text = "DEBURR ALL EDGES";
             Drawing.Linear.Dimensions[0].Value = 25.5;
             ((Host.CalloutLengthVariable)Drawing.Callout.CalloutVariables[0]).Length = 0.0159;
             Drawing.Table.Cells[2, 1] = "5";
@@ -102,6 +102,28 @@ namespace DiffToolTests
             DiffTool.TableAnnotation Current = new() { HeaderPosition = "top", Table = [["ITEM", "COUNT"], ["1", "2"], ["2", "4"]] };
 
             Assert.Equal("Changed Table1 header from \"QTY\" to \"COUNT\". Added ITEM 2 to Table1.", Current.Compare(Saved, "Table1", true).Changes);
+            // A removed header row is listed whole.
+            Saved = new() { HeaderPosition = "top", Table = [["ITEM", "PART", "QTY"], ["1", "BOLT", "2"]] };
+            Current = new() { HeaderPosition = "top", Table = [["1", "BOLT", "2"]] };
+            Assert.Equal("Removed [ITEM, PART, QTY] header row from Table1.", Current.Compare(Saved, "Table1", true).Changes);
+        }
+
+        [Fact]
+        public void AddedFramesAreNumberedInTheCurrentOrder()
+        {
+            GTOL Saved = new() { Frames = [FrameOf("0.05"), FrameOf("0.1")] };
+            GTOL Current = new() { Frames = [FrameOf("0.05"), FrameOf("0.1"), FrameOf("0.2")] };
+
+            Assert.Equal("Added frame 3 to GTOL1.", Current.Compare(Saved, "GTOL1", true).Changes);
+        }
+
+        [Fact]
+        public void ACentrelineColourChangeIsReportedOnce()
+        {
+            Centerline Saved = new() { Color = "rgb(0, 0, 0)" };
+            Centerline Current = new() { Color = "rgb(255, 0, 0)" };
+
+            Assert.Equal("Changed Centerline1 color from \"rgb(0, 0, 0)\" to \"rgb(255, 0, 0)\".", Current.Compare(Saved, "Centerline1", true).Changes);
         }
 
         [Fact]
@@ -121,6 +143,8 @@ namespace DiffToolTests
         }
 
         private static string[] Sentences(string Changelog) => System.Text.RegularExpressions.Regex.Split(Changelog, @"(?<=\.)\s+(?=[A-Z])");
+
+        private static GTOLFrame FrameOf(string Tolerance) => new() { GeometricToleranceSymbol = "POSITION", Tolerance1 = Tolerance, Datum1 = "A" };
 
         private static Note NoteOf(params (string Symbol, string Text)[] Paragraphs) =>
             new() { ParagraphList = Paragraphs.Select(Item => new Paragraph(0.005, 0.005, Item.Symbol, Item.Text)).ToList() };

@@ -69,7 +69,7 @@ namespace DiffToolTests
             Callout.CalloutVariables =
             [
                 new CalloutLengthVariable { UserReadableVariableName = "Hole Dia.", VariableName = "hw-diam", Length = 0.0127, Precision = 2 },
-                new CalloutAngleVariable { UserReadableVariableName = "CSK Angle", VariableName = "hw-cskang", Angle = 82.5 },
+                new CalloutAngleVariable { UserReadableVariableName = "CSK Angle", VariableName = "hw-cskang", Angle = 82.5 * Math.PI / 180 },
                 new CalloutStringVariable { UserReadableVariableName = "Hole End", VariableName = "hw-end", String = "THRU ALL" }
             ];
             Callout.Text[5] = "<MOD-DIAM><hw-diam> <HOLE-CSINK> X <hw-cskang>, <hw-end>";
@@ -87,11 +87,12 @@ namespace DiffToolTests
                 new ParagraphFormat { Text = "NOTES:" },
                 new ParagraphFormat { Text = "BREAK SHARP EDGES", Listed = true, Bullet = 1, Type = 1, Format = 1, Start = 1, FirstLineIndent = 0.005, Indent = 0.005 },
                 new ParagraphFormat { Text = "0.5 MAX", Listed = true, Bullet = 1, Type = 5, Start = 1, FirstLineIndent = 0.005 + 0.0015, Indent = 0.0065 },
+                new ParagraphFormat { Text = "NO BURRS", Listed = true, Bullet = 1, Type = 2, Start = 27, FirstLineIndent = 0.005 + 0.0015, Indent = 0.0065 },
                 new ParagraphFormat { Text = "DEBURR", Listed = true, Bullet = 1, Type = 1, Format = 1, Start = 1, FirstLineIndent = 0.005, Indent = 0.005 },
                 new ParagraphFormat { Text = "<MOD-DIAM> IN MM", Listed = true, Bullet = 0 }
             ];
             View1.Add(new Annotation(swAnnotationType_e.swNote, "Note1", new Note()) { Paragraphs = NoteParagraphs });
-            SFSymbol Finish = new() { Symbol = 9, DirectionOfLay = 4 };
+            SFSymbol Finish = new() { Symbol = 1, DirectionOfLay = 4 };
             Finish.Text[5] = "3.2";
             View1.Add(new Annotation(swAnnotationType_e.swSFSymbol, "SurfaceFinish1", Finish));
             WeldSymbol Weld = new() { FieldWeld = 2, TriangleCount = 1 };

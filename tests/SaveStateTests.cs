@@ -1,5 +1,7 @@
 using DiffTool;
+using SolidWorks.Interop.swconst;
 using Xunit;
+using Host = SolidWorks.Interop.sldworks;
 
 namespace DiffToolTests
 {
@@ -37,8 +39,9 @@ namespace DiffToolTests
             Assert.Equal(("Sheet1", "blocks", "Sheet2", 2.0), (Block1.SheetName, Block1.Layer, Block2.SheetName, Block2.ScaleDecimal));
 
             Note Note1 = (Note)State["Note1"];
-            Assert.Equal(["", "1.", "1.-i", "2.", "•"], Note1.ParagraphList.Select(Paragraph => Paragraph.Symbol));
-            Assert.Equal(["NOTES:", "BREAK SHARP EDGES", "0.5 MAX", "DEBURR", "⌀ IN MM"], Note1.ParagraphList.Select(Paragraph => Paragraph.Text));
+            // A paragraph at its level's indent keeps the parent's prefix; letters count from A.
+            Assert.Equal(["", "1.", "1.-i", "1.-AA", "2.", "•"], Note1.ParagraphList.Select(Paragraph => Paragraph.Symbol));
+            Assert.Equal(["NOTES:", "BREAK SHARP EDGES", "0.5 MAX", "NO BURRS", "DEBURR", "⌀ IN MM"], Note1.ParagraphList.Select(Paragraph => Paragraph.Text));
             Assert.Equal(("Drawing View1", "none"), (Note1.Owner, Note1.BlockOwnership));
             Assert.Equal("title block", ((Note)State["TitleNote"]).BlockOwnership);
             Assert.Equal(("drawing sheet", "Sheet2"), (((Note)State["Note2"]).Owner, ((Note)State["Note2"]).SheetName));
@@ -67,6 +70,27 @@ namespace DiffToolTests
             Assert.Equal("filled", ((WeldBead)State["WeldBead1"]).IsSolidFilled);
             Assert.Equal(("ellipse", 0.005, 4), (((RevisionCloud)State["RevisionCloud1"]).Shape, ((RevisionCloud)State["RevisionCloud1"]).MaxArcRadius,
                 ((RevisionCloud)State["RevisionCloud1"]).PathPointCount));
+        }
+
+        [Fact]
+        public void DimensionTextFollowsItsUnitsToleranceTypeAndRounding()
+        {
+            Drawing Drawing = new("Bracket.SLDDRW");
+            // Rounding preference 1 leaves the rounding to the printed digits.
+            Drawing.Doc.Extension.Integers[522] = 1;
+            Drawing.Linear.Dimensions[0].Tolerance.Type = (int)swTolType_e.swTolLIMIT;
+            Drawing.View1.Add(new Host.Annotation(swAnnotationType_e.swDisplayDimension, "RD3", new Host.DisplayDimension
+            {
+                Type2 = (int)swDimensionType_e.swAngularDimension, Units = 2, PrimaryPrecision = 2, Dimensions = [new Host.Dimension { Value = 30.51 }]
+            }));
+            Drawing.View1.Add(new Host.Annotation(swAnnotationType_e.swDisplayDimension, "RD4", new Host.DisplayDimension
+            {
+                Type2 = (int)swDimensionType_e.swLinearDimension, Units = 0,
+                Dimensions = [new Host.Dimension { Value = 12, Tolerance = new Host.DimensionTolerance { Type = (int)swTolType_e.swTolBLOCK } }]
+            }));
+
+            Assert.Equal(["⌀25.50/25.35", "1.00mm X 45.00°", "30°30'36.00\"", "12.00"],
+                Drawing.SaveState().Values.OfType<Dimension>().Where(Dimension => Dimension.Type != "hole callout").Select(Dimension => Dimension.Text));
         }
 
         [Fact]
