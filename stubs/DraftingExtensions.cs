@@ -30,12 +30,9 @@ namespace DraftingExtensions
     /// <summary>
     /// A licence client whose server cannot be reached: it never connects.
     /// </summary>
-    public class License(SldWorks App, string Product, string ProductID, string LicenseFile)
+    public class License
     {
-        public SldWorks App = App;
-        public string Product = Product;
-        public string ProductID = ProductID;
-        public string LicenseFile = LicenseFile;
+        public License(SldWorks App, string Product, string ProductID, string LicenseFile) { }
 
         public void Connect() { }
 
