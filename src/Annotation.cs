@@ -134,12 +134,12 @@ namespace DiffTool
             MultiJogLeaderCount = AnnotationReference.GetMultiJogLeaderCount();
         }
         /// <summary>
-        /// These values must match the owner type codes that OwnerType returns.
+        /// These values must match the owner type codes that OwnerType returns, where 0 is unknown.
         /// </summary>
         const int
-            _OwnerView = 0,
-            _OwnerSheet = 1,
-            _OwnerTemplate = 2;
+            _OwnerView = 1,
+            _OwnerSheet = 2,
+            _OwnerTemplate = 3;
         static string[] _Types = new string[]
         {
             "c thread",

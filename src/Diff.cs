@@ -14,9 +14,9 @@ public class Diff
 
     /// <summary>
     /// Builds a grid where every previous row and column keeps its own slot and unmatched current
-    /// rows and columns fill the rest. Each cell is a Diff holding both values, one value, or null
-    /// only before filling. The four outputs give the header row and first-column cell positions in
-    /// the merged grid, for titling.
+    /// rows and columns fill the rest. Each cell is a Diff holding both values, one value, or none
+    /// where an added row meets a removed column or a removed row an added column. The four outputs
+    /// give the header row and first-column cell positions in the merged grid, for titling.
     /// </summary>
     private List<Diff[]> CompareTable(List<string[]> Current, List<string[]> Previous, out int PreviousHeaderRow, out int CurrentHeaderRow, out int PreviousHeaderColumn, out int CurrentHeaderColumn)
     {
@@ -37,19 +37,19 @@ public class Diff
         // previous rows with 3 matches give 6 merged rows.
         List<Diff[]> Differences = InitList(Current.Count + Previous.Count - MatchedRowsIndices.Count, Current[0].Length + Previous[0].Length - MatchedColumnsIndices.Count);
 
-        // The first pass writes previous cells into slots indexed by their previous position. Any
-        // removed row, or any removed column in a kept row, gets a previous-only Diff, and every
-        // other cell stays null for the second pass to fill.
+        // The first pass writes each removed row into the slot of its previous position, across
+        // the added columns too, so that it takes no current row. Every other cell stays null for
+        // the second pass to fill.
         for (int i = 0; i < Previous.Count; i++)
         {
             // Removed row
 
             int RemovedMatchedRowIndex = IsRemoved(MatchedRowsIndices, i);
 
-            for (int k = 0; k < Previous[i].Length; k++)
+            for (int k = 0; k < Differences[i].Length; k++)
             {
-                if (RemovedMatchedRowIndex == -1 || IsRemoved(MatchedColumnsIndices, k) == -1)
-                    Differences[i][k] = new Diff(null, Previous[i][k]);
+                if (RemovedMatchedRowIndex == -1)
+                    Differences[i][k] = new Diff(null, k < Previous[i].Length ? Previous[i][k] : null);
             }
         }
 
@@ -66,8 +66,8 @@ public class Diff
         bool FoundCurrentHeaderColumn = false;
 
         // The second pass walks merged rows while j tracks the current row and l the current
-        // column. They advance only over null cells, so current cells flow into the gaps the first
-        // pass left.
+        // column. They advance only over null cells outside the removed columns, so current cells
+        // flow into the gaps the first pass left.
         for (int i = 0; i < Differences.Count; i++)
         {
             int AddedMatchedRowIndex = IsAdded(MatchedRowsIndices, j);
@@ -96,6 +96,14 @@ public class Diff
                 if (Differences[i][k] == null)
                 {
                     Incremented = true;
+
+                    // Removed column, keeping the slot of its previous position, with the cell of
+                    // the previous row that this current row matches, if any.
+                    if (k < Previous[0].Length && IsRemoved(MatchedColumnsIndices, k) == -1)
+                    {
+                        Differences[i][k] = new Diff(null, AddedMatchedRowIndex == -1 ? null : Previous[MatchedRowsIndices[AddedMatchedRowIndex].Previous][k]);
+                        continue;
+                    }
 
                     // Added or changed column
 
@@ -140,8 +148,8 @@ public class Diff
 
     /// <summary>
     /// Matches list rows by similarity only, and column counts are assumed equal on both sides.
-    /// Both inputs come from one Convert overload, so row widths agree, and Current[0] requires at
-    /// least one current row.
+    /// Both inputs come from one Convert overload, so row widths agree, and the width is read from
+    /// whichever side has a row.
     /// </summary>
     private List<Diff[]> CompareList(List<string[]> Current, List<string[]> Previous)
     {
@@ -152,7 +160,7 @@ public class Diff
         if (MatchedRowsIndices.Count > Current.Count && MatchedRowsIndices.Count > Previous.Count)
             throw new ApplicationDefinedException("DiffTool.Diff.CompareList error code 0x1: Invalid number of matched rows.");
 
-        List<Diff[]> Differences = InitList(Current.Count + Previous.Count - MatchedRowsIndices.Count, Current[0].Length);
+        List<Diff[]> Differences = InitList(Current.Count + Previous.Count - MatchedRowsIndices.Count, (Current.Count > 0 ? Current : Previous)[0].Length);
 
         for (int i = 0; i < Previous.Count; i++)
         {

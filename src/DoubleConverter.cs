@@ -34,10 +34,9 @@ namespace DiffTool
         /// <param name="Options">The serializer options.</param>
         public override void Write(Utf8JsonWriter Writer, double Value, JsonSerializerOptions Options)
         {
-            // The buffer holds Digits * 2 bytes, 30 with Digits = 15. Fixed-point output is the
-            // integer digits, a point, then Digits decimals, so a value with more than about 14
-            // integer digits does not fit.
-            Span<byte> Span = stackalloc byte[Digits * 2];
+            // Fixed-point output is a sign, the integer digits (309 at most for a double), a point,
+            // then Digits decimals, so the buffer fits any finite value.
+            Span<byte> Span = stackalloc byte[Digits + 311];
             // The TryFormat result is not checked. If formatting fails, BytesWritten is 0 and an
             // empty raw value is written, which Utf8JsonWriter rejects.
             Utf8Formatter.TryFormat(Value, Span, out int BytesWritten, StandardFormat.Parse($"F{Digits}"));

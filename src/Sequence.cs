@@ -36,14 +36,15 @@ namespace DiffTool
                 Number -= Numerics[i] * Count;
 
                 // The remainder is close enough to this numeral that a subtractive pair may apply.
-                // For 4: V gives a count of 0, and 4 >= 5 - 1.
+                // For 4: V gives a count of 0, and 4 >= 5 - 1. The pair's first numeral is the
+                // one worth the delta: I, X or C.
                 if (Number >= Numerics[i] - Deltas[i])
                 {
                     int Subtrahend = 0;
 
                     for (int j = i + 1; j < Numerals.Length; j++)
                     {
-                        if (Numerics[i] - Numerics[j] >= Number)
+                        if (Numerics[j] == Deltas[i])
                         {
                             Subtrahend = j;
                             break;
@@ -57,10 +58,12 @@ namespace DiffTool
                         return Result + Numerals[Subtrahend] + Numerals[i];
                     }
 
-                    if (Numerics[i] - Numerics[Subtrahend] > Number)
+                    // Otherwise the pair is written and the rest carries on: 49 becomes "XL",
+                    // then "IX".
+                    if (Numerics[i] - Numerics[Subtrahend] < Number)
                     {
-                        Result += Numerals[Subtrahend - 1].ToString() + Numerals[i];
-                        Number -= Numerics[i] - Numerics[Subtrahend - 1];
+                        Result += Numerals[Subtrahend].ToString() + Numerals[i];
+                        Number -= Numerics[i] - Numerics[Subtrahend];
                     }
                 }
             }

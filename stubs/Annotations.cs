@@ -16,7 +16,7 @@ namespace SolidWorks.Interop.sldworks
         public string Name;
         public object Specific;
         public View View;
-        public int OwnerType { get; set; }
+        public int OwnerType { get; set; } = (int)swAnnotationOwner_e.swAnnotationOwner_DrawingView;
         public object Owner { get; set; }
         public bool Dangling;
         public int Visible { get; set; } = 1;

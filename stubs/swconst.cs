@@ -13,7 +13,8 @@ namespace SolidWorks.Interop.swconst
 
     public enum swAnnotationOwner_e
     {
-        swAnnotationOwner_DrawingView = 0, swAnnotationOwner_DrawingSheet = 1, swAnnotationOwner_DrawingTemplate = 2
+        swAnnotationOwner_Unknown = 0, swAnnotationOwner_DrawingView = 1, swAnnotationOwner_DrawingSheet = 2,
+        swAnnotationOwner_DrawingTemplate = 3
     }
 
     public enum swDimensionType_e

@@ -106,15 +106,20 @@ namespace DiffToolTests
             Saved = new() { HeaderPosition = "top", Table = [["ITEM", "PART", "QTY"], ["1", "BOLT", "2"]] };
             Current = new() { HeaderPosition = "top", Table = [["1", "BOLT", "2"]] };
             Assert.Equal("Removed [ITEM, PART, QTY] header row from Table1.", Current.Compare(Saved, "Table1", true).Changes);
+            // A removed column and an added row, then an added column and a removed row.
+            Current = new() { HeaderPosition = "top", Table = [["ITEM", "QTY"], ["1", "2"], ["2", "4"]] };
+            Assert.Equal("Removed \"PART\" header from Table1. Removed ITEM 1 PART from Table1. Added ITEM 2 to Table1.", Current.Compare(Saved, "Table1", true).Changes);
+            Assert.Equal("Added \"PART\" header to Table1. Added ITEM 1 PART to Table1. Removed ITEM 2 from Table1.", Saved.Compare(Current, "Table1", true).Changes);
         }
 
         [Fact]
-        public void AddedFramesAreNumberedInTheCurrentOrder()
+        public void AddedAndRemovedFramesAreListed()
         {
             GTOL Saved = new() { Frames = [FrameOf("0.05"), FrameOf("0.1")] };
             GTOL Current = new() { Frames = [FrameOf("0.05"), FrameOf("0.1"), FrameOf("0.2")] };
 
             Assert.Equal("Added frame 3 to GTOL1.", Current.Compare(Saved, "GTOL1", true).Changes);
+            Assert.Equal("Removed [POSITION, 0.05, A] frame from GTOL1. Removed [POSITION, 0.1, A] frame from GTOL1.", new GTOL { Frames = [] }.Compare(Saved, "GTOL1", true).Changes);
         }
 
         [Fact]

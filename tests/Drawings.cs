@@ -44,10 +44,10 @@ namespace DiffToolTests
             Doc.SketchManager.Definitions.Add(Block);
 
             Note TitleNote = new();
-            Sheet1.SheetView.Add(new Annotation(swAnnotationType_e.swNote, "TitleNote", TitleNote) { OwnerType = 2, Paragraphs = Plain("ACME") });
+            Sheet1.SheetView.Add(new Annotation(swAnnotationType_e.swNote, "TitleNote", TitleNote) { OwnerType = (int)swAnnotationOwner_e.swAnnotationOwner_DrawingTemplate, Paragraphs = Plain("ACME") });
             Sheet1.TitleBlock = new TitleBlock { Notes = [TitleNote] };
-            Sheet2.SheetView.Add(new Annotation(swAnnotationType_e.swNote, "Note2", new Note()) { OwnerType = 1, Paragraphs = Plain("SEE SHEET 1") });
-            View2.Add(new Annotation(swAnnotationType_e.swDatumTag, "DatumTag2", new DatumTag { Label = "B" }));
+            Sheet2.SheetView.Add(new Annotation(swAnnotationType_e.swNote, "Note2", new Note()) { OwnerType = (int)swAnnotationOwner_e.swAnnotationOwner_DrawingSheet, Paragraphs = Plain("SEE SHEET 1") });
+            View2.Add(new Annotation(swAnnotationType_e.swDatumTag, "DatumTag2", new DatumTag { Label = "B" }) { OwnerType = (int)swAnnotationOwner_e.swAnnotationOwner_Unknown });
 
             View1.Add(new Annotation(swAnnotationType_e.swDatumTag, "DatumTag1", new DatumTag { Label = "A" }) { Color = 0x0000FF, LeaderCount = 1 });
             View1.Add(new Annotation(swAnnotationType_e.swDatumTargetSym, "DatumTarget1", new DatumTargetSym
@@ -86,7 +86,7 @@ namespace DiffToolTests
             [
                 new ParagraphFormat { Text = "NOTES:" },
                 new ParagraphFormat { Text = "BREAK SHARP EDGES", Listed = true, Bullet = 1, Type = 1, Format = 1, Start = 1, FirstLineIndent = 0.005, Indent = 0.005 },
-                new ParagraphFormat { Text = "0.5 MAX", Listed = true, Bullet = 1, Type = 5, Start = 1, FirstLineIndent = 0.005 + 0.0015, Indent = 0.0065 },
+                new ParagraphFormat { Text = "0.5 MAX", Listed = true, Bullet = 1, Type = 5, Start = 49, FirstLineIndent = 0.005 + 0.0015, Indent = 0.0065 },
                 new ParagraphFormat { Text = "NO BURRS", Listed = true, Bullet = 1, Type = 2, Start = 27, FirstLineIndent = 0.005 + 0.0015, Indent = 0.0065 },
                 new ParagraphFormat { Text = "DEBURR", Listed = true, Bullet = 1, Type = 1, Format = 1, Start = 1, FirstLineIndent = 0.005, Indent = 0.005 },
                 new ParagraphFormat { Text = "<MOD-DIAM> IN MM", Listed = true, Bullet = 0 }

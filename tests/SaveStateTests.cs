@@ -40,11 +40,12 @@ namespace DiffToolTests
 
             Note Note1 = (Note)State["Note1"];
             // A paragraph at its level's indent keeps the parent's prefix; letters count from A.
-            Assert.Equal(["", "1.", "1.-i", "1.-AA", "2.", "•"], Note1.ParagraphList.Select(Paragraph => Paragraph.Symbol));
+            Assert.Equal(["", "1.", "1.-xlix", "1.-AA", "2.", "•"], Note1.ParagraphList.Select(Paragraph => Paragraph.Symbol));
             Assert.Equal(["NOTES:", "BREAK SHARP EDGES", "0.5 MAX", "NO BURRS", "DEBURR", "⌀ IN MM"], Note1.ParagraphList.Select(Paragraph => Paragraph.Text));
             Assert.Equal(("Drawing View1", "none"), (Note1.Owner, Note1.BlockOwnership));
             Assert.Equal("title block", ((Note)State["TitleNote"]).BlockOwnership);
             Assert.Equal(("drawing sheet", "Sheet2"), (((Note)State["Note2"]).Owner, ((Note)State["Note2"]).SheetName));
+            Assert.Equal(("drawing template", ""), (((Note)State["TitleNote"]).Owner, ((DatumTag)State["DatumTag2"]).Owner));
 
             Assert.Equal("1.00mm X 45.00°", Renamed.Select(Key => ((Dimension)State[Key]).Text).Single(Text => Text.Contains(" X ")));
             Dimension Callout = (Dimension)State["HoleCallout1"];
@@ -94,6 +95,14 @@ namespace DiffToolTests
         }
 
         [Fact]
+        public void StateFilesHoldEveryDoubleInItsFixedPointForm()
+        {
+            System.Text.Json.JsonSerializerOptions Options = new() { Converters = { new DoubleConverter() } };
+
+            Assert.Equal("-12345678901234.500000000000000", System.Text.Json.JsonSerializer.Serialize(-12345678901234.5, Options));
+        }
+
+        [Fact]
         public void SaveStateStopsOnACodeOutOfItsTableAndWarnsOfADuplicateName()
         {
             Drawing BadView = new("Bracket.SLDDRW");
@@ -111,7 +120,7 @@ namespace DiffToolTests
             // The first annotation of a name is kept; another one on the sheet is reported.
             Drawing Duplicate = new("Bracket.SLDDRW");
             Duplicate.Doc.Sheets[1].SheetView.Add(new SolidWorks.Interop.sldworks.Annotation(SolidWorks.Interop.swconst.swAnnotationType_e.swNote,
-                "Note2", new SolidWorks.Interop.sldworks.Note()) { OwnerType = 1, Paragraphs = Drawing.Plain("DUPLICATE") });
+                "Note2", new SolidWorks.Interop.sldworks.Note()) { OwnerType = (int)swAnnotationOwner_e.swAnnotationOwner_DrawingSheet, Paragraphs = Drawing.Plain("DUPLICATE") });
             Dictionary<string, DrawingObject> State = Duplicate.SaveState();
             Assert.Equal(["Found annotation with duplicate name \"Note2\" on Sheet2.", "Successfully saved state!"], Duplicate.App.Messages);
             Assert.Equal("SEE SHEET 1", ((Note)State["Note2"]).ParagraphList[0].Text);
