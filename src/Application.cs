@@ -564,7 +564,7 @@ namespace DiffTool
                 string Name = string.Format(@"SOFTWARE\SolidWorks\AddIns\{0:b}", t.GUID);
                 // Writing under HKLM requires administrator rights. Failures are only written to
                 // the console and are not rethrown.
-                RegistryKey Key = Registry.LocalMachine.CreateSubKey(Name);
+                using RegistryKey Key = Registry.LocalMachine.CreateSubKey(Name);
                 // The default value of 1 tells the host to load the add-in at startup.
                 Key.SetValue(null, 1);
                 Key.SetValue("Title", "Diff Tool");
@@ -867,13 +867,13 @@ namespace DiffTool
             {
                 return string.Empty;
             }
-            // A new Random is created on every call. Next(0,9) has an exclusive upper bound, so
-            // each digit is from 0 to 8 and 9 never appears.
+            // A new Random is created on every call. Next(0,10) has an exclusive upper bound, so
+            // each digit is from 0 to 9.
             Random RNG = new Random();
             string ID = string.Empty;
             for (int i = 0; i < Digits; i++)
             {
-                ID += RNG.Next(0,9).ToString();
+                ID += RNG.Next(0,10).ToString();
             }
             return ID;
         }

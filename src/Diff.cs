@@ -280,7 +280,7 @@ public class Diff
     /// <summary>
     /// Modification 1 reads current values, and any other value reads previous ones. A frame's
     /// last column, its composite flag, is left out. For frames, empty cells are skipped, and if
-    /// every cell is skipped, removing the trailing two characters cuts into the "[".
+    /// every cell is skipped, the text is "[]".
     /// </summary>
     private static string GetRowAsText(List<Diff[]> Table, int RowIndex, int Modification, bool IsGTOL)
     {
@@ -299,7 +299,7 @@ public class Diff
                 Text += String + ", ";
         }
 
-        Text = Text.Remove(Text.Length - 2) + "]";
+        Text = Text.Remove(Math.Max(1, Text.Length - 2)) + "]";
 
         return Text;
     }

@@ -199,9 +199,9 @@ namespace DiffTool
 
             this.Symbol = _SymbolTypes[SymbolType];
 
-            // Codes 7 and 8 record the symbol name as the surface texture and leave Location null.
-            // Every other code sets Location and leaves SurfaceTexture null.
-            if (SymbolType == 7 || SymbolType == 8)
+            // The JIS surface texture codes 3 to 6 record the symbol name as the surface texture
+            // and leave Location null. Every other code sets Location and leaves SurfaceTexture null.
+            if (SymbolType >= 3 && SymbolType <= 6)
             {
                 this.SurfaceTexture = _SymbolTypes[SymbolType];
             }
