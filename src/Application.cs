@@ -81,7 +81,7 @@ namespace DiffTool
                 // Only dimensions whose names still match the RD-plus-digits pattern are renamed;
                 // other annotation types keep whatever name they have, so their keys are only as
                 // stable as their names.
-                if(((SolidWorks.Interop.sldworks.IAnnotation)AnnotationReference).GetType() == (int)swAnnotationType_e.swDisplayDimension && !IsIDPersistant(ID))
+                if(AnnotationReference.GetType() == (int)swAnnotationType_e.swDisplayDimension && !IsIDPersistant(ID))
                 {
                     // If the target ID is a null ID (RD followed by digits), generate a new random ID.
                     if(!AnnotationReference.SetName("DimID" + GenerateInstanceID(8)))
@@ -136,85 +136,85 @@ namespace DiffTool
                 // DatumTargetSym
                 case swSelectType_e.swSelDTMTARGS:
                     {
-                        SolidWorks.Interop.sldworks.DatumTargetSym LeaderReference = (SolidWorks.Interop.sldworks.DatumTargetSym)SelectedObject;
-                        AnnotationReference = LeaderReference.GetAnnotation();
+                        SolidWorks.Interop.sldworks.DatumTargetSym ObjectReference = (SolidWorks.Interop.sldworks.DatumTargetSym)SelectedObject;
+                        AnnotationReference = ObjectReference.GetAnnotation();
                         return;
                     }
                 // DowelSymbol
                 case swSelectType_e.swSelDOWELSYMS:
                     {
-                        SolidWorks.Interop.sldworks.DowelSymbol LeaderReference = (SolidWorks.Interop.sldworks.DowelSymbol)SelectedObject;
-                        AnnotationReference = LeaderReference.GetAnnotation();
+                        SolidWorks.Interop.sldworks.DowelSymbol ObjectReference = (SolidWorks.Interop.sldworks.DowelSymbol)SelectedObject;
+                        AnnotationReference = ObjectReference.GetAnnotation();
                         return;
                     }
                 // WeldSymbol
                 case swSelectType_e.swSelWELDS:
                     {
-                        SolidWorks.Interop.sldworks.WeldSymbol LeaderReference = (SolidWorks.Interop.sldworks.WeldSymbol)SelectedObject;
-                        AnnotationReference = LeaderReference.GetAnnotation();
+                        SolidWorks.Interop.sldworks.WeldSymbol ObjectReference = (SolidWorks.Interop.sldworks.WeldSymbol)SelectedObject;
+                        AnnotationReference = ObjectReference.GetAnnotation();
                         return;
                     }
                 // WeldBead
                 case swSelectType_e.swSelWELDBEADS:
                     {
-                        SolidWorks.Interop.sldworks.WeldBead LeaderReference = (SolidWorks.Interop.sldworks.WeldBead)SelectedObject;
-                        AnnotationReference = LeaderReference.GetAnnotation();
+                        SolidWorks.Interop.sldworks.WeldBead ObjectReference = (SolidWorks.Interop.sldworks.WeldBead)SelectedObject;
+                        AnnotationReference = ObjectReference.GetAnnotation();
                         return;
                     }
                 // Revision Cloud
                 case swSelectType_e.swSelREVISIONCLOUDS:
                     {
-                        SolidWorks.Interop.sldworks.RevisionCloud LeaderReference = (SolidWorks.Interop.sldworks.RevisionCloud)SelectedObject;
-                        AnnotationReference = LeaderReference.GetAnnotation();
+                        SolidWorks.Interop.sldworks.RevisionCloud ObjectReference = (SolidWorks.Interop.sldworks.RevisionCloud)SelectedObject;
+                        AnnotationReference = ObjectReference.GetAnnotation();
                         return;
                     }
                 // Notes
                 case swSelectType_e.swSelNOTES:
                     {
-                        SolidWorks.Interop.sldworks.Note LeaderReference = (SolidWorks.Interop.sldworks.Note)SelectedObject;
-                        AnnotationReference = LeaderReference.GetAnnotation();
+                        SolidWorks.Interop.sldworks.Note ObjectReference = (SolidWorks.Interop.sldworks.Note)SelectedObject;
+                        AnnotationReference = ObjectReference.GetAnnotation();
                         return;
                     }
                 // Surface Finish
                 case swSelectType_e.swSelSFSYMBOLS:
                     {
-                        SolidWorks.Interop.sldworks.SFSymbol LeaderReference = (SolidWorks.Interop.sldworks.SFSymbol)SelectedObject;
-                        AnnotationReference = LeaderReference.GetAnnotation();
+                        SolidWorks.Interop.sldworks.SFSymbol ObjectReference = (SolidWorks.Interop.sldworks.SFSymbol)SelectedObject;
+                        AnnotationReference = ObjectReference.GetAnnotation();
                         return;
                     }
                 // GTol
                 case swSelectType_e.swSelGTOLS:
                     {
-                        SolidWorks.Interop.sldworks.Gtol LeaderReference = (SolidWorks.Interop.sldworks.Gtol)SelectedObject;
-                        AnnotationReference = LeaderReference.GetAnnotation();
+                        SolidWorks.Interop.sldworks.Gtol ObjectReference = (SolidWorks.Interop.sldworks.Gtol)SelectedObject;
+                        AnnotationReference = ObjectReference.GetAnnotation();
                         return;
                     }
                 // Datum Tag
                 case swSelectType_e.swSelDATUMTAGS:
                     {
-                        SolidWorks.Interop.sldworks.DatumTag LeaderReference = (SolidWorks.Interop.sldworks.DatumTag)SelectedObject;
-                        AnnotationReference = LeaderReference.GetAnnotation();
+                        SolidWorks.Interop.sldworks.DatumTag ObjectReference = (SolidWorks.Interop.sldworks.DatumTag)SelectedObject;
+                        AnnotationReference = ObjectReference.GetAnnotation();
                         return;
                     }
                 // Dimension
                 case swSelectType_e.swSelDIMENSIONS:
                     {
-                        SolidWorks.Interop.sldworks.DisplayDimension LeaderReference = (SolidWorks.Interop.sldworks.DisplayDimension)SelectedObject;
-                        AnnotationReference = LeaderReference.GetAnnotation();
+                        SolidWorks.Interop.sldworks.DisplayDimension ObjectReference = (SolidWorks.Interop.sldworks.DisplayDimension)SelectedObject;
+                        AnnotationReference = ObjectReference.GetAnnotation();
                         return;
                     }
                 // Center Line
                 case swSelectType_e.swSelCENTERLINES:
                     {
-                        SolidWorks.Interop.sldworks.ICenterLine LeaderReference = (SolidWorks.Interop.sldworks.ICenterLine)SelectedObject;
-                        AnnotationReference = LeaderReference.GetAnnotation();
+                        SolidWorks.Interop.sldworks.ICenterLine ObjectReference = (SolidWorks.Interop.sldworks.ICenterLine)SelectedObject;
+                        AnnotationReference = ObjectReference.GetAnnotation();
                         return;
                     }
                 // Table
                 case swSelectType_e.swSelANNOTATIONTABLES:
                     {
-                        SolidWorks.Interop.sldworks.TableAnnotation LeaderReference = (SolidWorks.Interop.sldworks.TableAnnotation)SelectedObject;
-                        AnnotationReference = LeaderReference.GetAnnotation();
+                        SolidWorks.Interop.sldworks.TableAnnotation ObjectReference = (SolidWorks.Interop.sldworks.TableAnnotation)SelectedObject;
+                        AnnotationReference = ObjectReference.GetAnnotation();
                         return;
                     }
                 // Unlisted types give a null annotation, and callers must check for that before
@@ -358,10 +358,10 @@ namespace DiffTool
                 dynamic TitleBlockReference = SheetReference.TitleBlock;
                 if(TitleBlockReference != null)
                 {
-                    dynamic[] TitleBlockNotes2 = TitleBlockReference.GetNotes();
-                    if(TitleBlockNotes2 != null)
+                    dynamic[] TitleBlockNoteReferences = TitleBlockReference.GetNotes();
+                    if(TitleBlockNoteReferences != null)
                     {
-                        GetTitleBlockNoteNames(TitleBlockNotes2, TitleBlockNotes);
+                        GetTitleBlockNoteNames(TitleBlockNoteReferences, TitleBlockNotes);
                     }
                 }
                 // Block definitions are queried through the document's sketch manager on every
@@ -698,12 +698,11 @@ namespace DiffTool
                 // "@" separates a menu item from its parent, so "Diff Tool@&Tools" places the menu
                 // under Tools. The final argument is the menu's position.
                 if (App.AddMenu((int)swDocumentTypes_e.swDocDRAWING, 
-                    "Diff Tool" + $"{char.Parse("@")}&Tools", 15) == 0)
+                    "Diff Tool@&Tools", 15) == 0)
                 {
                     throw new ApplicationDefinedException("DiffTool.Application.ConnectToSW error code 0x2: Failed to add menu.");
                 }
-                if (!App.AddMenuItem3((int)swDocumentTypes_e.swDocDRAWING, _Cookie, "Save State" + 
-                    $"{char.Parse("@")}Diff Tool", 
+                if (!App.AddMenuItem3((int)swDocumentTypes_e.swDocDRAWING, _Cookie, "Save State@Diff Tool", 
                     0, 
                     nameof(SaveState),
                     nameof(IsConnected),
@@ -712,7 +711,7 @@ namespace DiffTool
                     throw new ApplicationDefinedException("DiffTool.Application.ConnectToSW error code 0x3: Failed to add menu item.");
                 }
                 if (!App.AddMenuItem3((int)swDocumentTypes_e.swDocDRAWING, _Cookie, 
-                    "Condensed Output" + $"{char.Parse("@")}" + "Compare States" + $"{char.Parse("@")}Diff Tool",
+                    "Condensed Output@Compare States@Diff Tool",
                     0, nameof(CondensedOutput),
                     nameof(IsConnected),
                     "Compares the current drawing state to the saved drawing state and copies a simplified changelog to the clipboard.", null))
@@ -720,7 +719,7 @@ namespace DiffTool
                     throw new ApplicationDefinedException("DiffTool.Application.ConnectToSW error code 0x4: Failed to add menu item.");
                 }
                 if (!App.AddMenuItem3((int)swDocumentTypes_e.swDocDRAWING, _Cookie,
-                    "Verbose Output" + $"{char.Parse("@")}Compare States" + $"{char.Parse("@")}Diff Tool",
+                    "Verbose Output@Compare States@Diff Tool",
                     0, nameof(VerboseOutput),
                     nameof(IsConnected),
                     "Compares the current drawing state to the saved drawing state and " +
@@ -729,28 +728,28 @@ namespace DiffTool
                     throw new ApplicationDefinedException("DiffTool.Application.ConnectToSW error code 0x5: Failed to add menu item.");
                 }
                 // SketchBlockInstance.
-                if((int)App.AddMenuPopupItem3((int)swDocumentTypes_e.swDocDRAWING, _Cookie, (int)swSelectType_e.swSelSUBSKETCHINST, "Name",
+                if(App.AddMenuPopupItem3((int)swDocumentTypes_e.swDocDRAWING, _Cookie, (int)swSelectType_e.swSelSUBSKETCHINST, "Name",
                     nameof(DisplayUserInterface), nameof(PreventMultipleSelection), 
                     "Gets or sets the block instance name.", null) == -1)
                 {
                     throw new ApplicationDefinedException("DiffTool.Application.ConnectToSW error code 0x6: Failed to add menu item.");
                 }
                 // Revision Cloud.
-                if ((int)App.AddMenuPopupItem3((int)swDocumentTypes_e.swDocDRAWING, _Cookie, (int)swSelectType_e.swSelREVISIONCLOUDS, "Name",
+                if (App.AddMenuPopupItem3((int)swDocumentTypes_e.swDocDRAWING, _Cookie, (int)swSelectType_e.swSelREVISIONCLOUDS, "Name",
                     nameof(DisplayUserInterface), nameof(PreventMultipleSelection),
                     "Gets or sets the name of any supported annotation.", null) == -1)
                 {
                     throw new ApplicationDefinedException("DiffTool.Application.ConnectToSW error code 0x7: Failed to add menu item.");
                 }
                 // DatumTargetSym.
-                if ((int)App.AddMenuPopupItem3((int)swDocumentTypes_e.swDocDRAWING, _Cookie, (int)swSelectType_e.swSelDTMTARGS, "Name",
+                if (App.AddMenuPopupItem3((int)swDocumentTypes_e.swDocDRAWING, _Cookie, (int)swSelectType_e.swSelDTMTARGS, "Name",
                     nameof(DisplayUserInterface), nameof(PreventMultipleSelection),
                     "Gets or sets the name of any supported annotation.", null) == -1)
                 {
                     throw new ApplicationDefinedException("DiffTool.Application.ConnectToSW error code 0x8: Failed to add menu item.");
                 }
                 // WeldBead.
-                if ((int)App.AddMenuPopupItem3((int)swDocumentTypes_e.swDocDRAWING, _Cookie, (int)swSelectType_e 
+                if (App.AddMenuPopupItem3((int)swDocumentTypes_e.swDocDRAWING, _Cookie, (int)swSelectType_e 
                 .swSelWELDBEADS, "Name",
                     nameof(DisplayUserInterface), nameof(PreventMultipleSelection),
                     "Gets or sets the name of any supported annotation.", null) == -1)
@@ -758,14 +757,14 @@ namespace DiffTool
                     throw new ApplicationDefinedException("DiffTool.Application.ConnectToSW error code 0x9: Failed to add menu item.");
                 }
                 // WeldSymbol.
-                if ((int)App.AddMenuPopupItem3((int)swDocumentTypes_e.swDocDRAWING, _Cookie, (int)swSelectType_e.swSelWELDS, "Name",
+                if (App.AddMenuPopupItem3((int)swDocumentTypes_e.swDocDRAWING, _Cookie, (int)swSelectType_e.swSelWELDS, "Name",
                     nameof(DisplayUserInterface), nameof(PreventMultipleSelection),
                     "Gets or sets the name of any supported annotation.", null) == -1)
                 {
                     throw new ApplicationDefinedException("DiffTool.Application.ConnectToSW error code 0xA: Failed to add menu item.");
                 }
                 // DowelSymbol.
-                if ((int)App.AddMenuPopupItem3((int)swDocumentTypes_e.swDocDRAWING, _Cookie,
+                if (App.AddMenuPopupItem3((int)swDocumentTypes_e.swDocDRAWING, _Cookie,
                     (int)swSelectType_e.swSelDOWELSYMS, "Name",
                     nameof(DisplayUserInterface), nameof(PreventMultipleSelection),
                     "Gets or sets the name of any supported annotation.", null) == -1)
@@ -773,7 +772,7 @@ namespace DiffTool
                     throw new ApplicationDefinedException("DiffTool.Application.ConnectToSW error code 0xB: Failed to add menu item.");
                 }
                 // CenterLine.
-                if ((int)App.AddMenuPopupItem3((int)swDocumentTypes_e.swDocDRAWING, _Cookie, 
+                if (App.AddMenuPopupItem3((int)swDocumentTypes_e.swDocDRAWING, _Cookie, 
                     (int)swSelectType_e.swSelCENTERLINES, "Name",
                     nameof(DisplayUserInterface), nameof(PreventMultipleSelection),
                     "Gets or sets the name of any supported annotation.", null) == -1)
@@ -781,42 +780,42 @@ namespace DiffTool
                     throw new ApplicationDefinedException("DiffTool.Application.ConnectToSW error code 0xC: Failed to add menu item.");
                 }
                 // DatumTag.
-                if ((int)App.AddMenuPopupItem3((int)swDocumentTypes_e.swDocDRAWING, _Cookie, (int)swSelectType_e.swSelDATUMTAGS, "Name",
+                if (App.AddMenuPopupItem3((int)swDocumentTypes_e.swDocDRAWING, _Cookie, (int)swSelectType_e.swSelDATUMTAGS, "Name",
                     nameof(DisplayUserInterface), nameof(PreventMultipleSelection),
                     "Gets or sets the name of any supported annotation.", null) == -1)
                 {
                     throw new ApplicationDefinedException("DiffTool.Application.ConnectToSW error code 0xD: Failed to add menu item.");
                 }
                 // SmartDimension.
-                if ((int)App.AddMenuPopupItem3((int)swDocumentTypes_e.swDocDRAWING, _Cookie, (int)swSelectType_e.swSelDIMENSIONS, "Name",
+                if (App.AddMenuPopupItem3((int)swDocumentTypes_e.swDocDRAWING, _Cookie, (int)swSelectType_e.swSelDIMENSIONS, "Name",
                     nameof(DisplayUserInterface), nameof(PreventMultipleSelection),
                     "Gets or sets the name of any supported annotation.", null) == -1)
                 {
                     throw new ApplicationDefinedException("DiffTool.Application.ConnectToSW error code 0xE: Failed to add menu item.");
                 }
                 // Gtol.
-                if ((int)App.AddMenuPopupItem3((int)swDocumentTypes_e.swDocDRAWING, _Cookie, (int)swSelectType_e.swSelGTOLS, "Name",
+                if (App.AddMenuPopupItem3((int)swDocumentTypes_e.swDocDRAWING, _Cookie, (int)swSelectType_e.swSelGTOLS, "Name",
                     nameof(DisplayUserInterface), nameof(PreventMultipleSelection),
                     "Gets or sets the name of any supported annotation.", null) == -1)
                 {
                     throw new ApplicationDefinedException("DiffTool.Application.ConnectToSW error code 0xF: Failed to add menu item.");
                 }
                 // Surface Finish.
-                if ((int)App.AddMenuPopupItem3((int)swDocumentTypes_e.swDocDRAWING, _Cookie, (int)swSelectType_e.swSelSFSYMBOLS, "Name",
+                if (App.AddMenuPopupItem3((int)swDocumentTypes_e.swDocDRAWING, _Cookie, (int)swSelectType_e.swSelSFSYMBOLS, "Name",
                     nameof(DisplayUserInterface), nameof(PreventMultipleSelection),
                     "Gets or sets the name of any supported annotation.", null) == -1)
                 {
                     throw new ApplicationDefinedException("DiffTool.Application.ConnectToSW error code 0x10: Failed to add menu item.");
                 }
                 // Table.
-                if ((int)App.AddMenuPopupItem3((int)swDocumentTypes_e.swDocDRAWING, _Cookie, (int)swSelectType_e.swSelANNOTATIONTABLES, "Name",
+                if (App.AddMenuPopupItem3((int)swDocumentTypes_e.swDocDRAWING, _Cookie, (int)swSelectType_e.swSelANNOTATIONTABLES, "Name",
                     nameof(DisplayUserInterface), nameof(PreventMultipleSelection),
                     "Gets or sets the name of any supported annotation.", null) == -1)
                 {
                     throw new ApplicationDefinedException("DiffTool.Application.ConnectToSW error code 0x11: Failed to add menu item.");
                 }
                 // Note.
-                if ((int)App.AddMenuPopupItem3((int)swDocumentTypes_e.swDocDRAWING, _Cookie, (int)swSelectType_e.swSelNOTES, "Name",
+                if (App.AddMenuPopupItem3((int)swDocumentTypes_e.swDocDRAWING, _Cookie, (int)swSelectType_e.swSelNOTES, "Name",
                     nameof(DisplayUserInterface), nameof(PreventMultipleSelection),
                     "Gets or sets the name of any supported annotation.", null) == -1)
                 {

@@ -5,12 +5,7 @@ using SolidWorks.Interop.swconst;
 
 namespace SolidWorks.Interop.sldworks
 {
-    public interface IAnnotation
-    {
-        int GetType();
-    }
-
-    public class Annotation : IAnnotation
+    public class Annotation
     {
         public int Type;
         public string Name;
