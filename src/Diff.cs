@@ -288,15 +288,15 @@ public class Diff
 
         for (int i = 0; i < Table[0].Length - (IsGTOL ? 1 : 0); i++)
         {
-            string String = Modification == 1 ? (string)Table[RowIndex][i].CurrentReference : (string)Table[RowIndex][i].PreviousReference;
+            string Cell = Modification == 1 ? (string)Table[RowIndex][i].CurrentReference : (string)Table[RowIndex][i].PreviousReference;
 
             if (IsGTOL)
             {
-                if (!string.IsNullOrEmpty(String))
-                    Text += String + ", ";
+                if (!string.IsNullOrEmpty(Cell))
+                    Text += Cell + ", ";
             }
             else
-                Text += String + ", ";
+                Text += Cell + ", ";
         }
 
         Text = Text.Remove(Math.Max(1, Text.Length - 2)) + "]";
@@ -646,7 +646,7 @@ public class Diff
         }
     }
 
-    private static bool IsUpper(string HeaderPosition) => (HeaderPosition == "top" || HeaderPosition == "none") ? true : false;
+    private static bool IsUpper(string HeaderPosition) => HeaderPosition == "top" || HeaderPosition == "none";
 
     /// <summary>
     /// Returns false when any other open current row would reach this row's best previous row at a
@@ -858,8 +858,6 @@ public class Diff
 
         if (CurrentType == typeof(string[]))
         {
-            CurrentReference = (string[])Current;
-            PreviousReference = (string[])Previous;
             Changes = $" Changed {Identifier} from {GetAsText((string[])Previous)} to {GetAsText((string[])Current)}.";
             return;
         }

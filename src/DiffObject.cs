@@ -20,15 +20,15 @@ public class DiffObject
 
         if (DrawingObjectReference.ObjectType == "view")
         {
-            // The cast goes through object so the ObjectType string decides the concrete type. A
-            // mismatched type string throws InvalidCastException.
-            View ViewReference = (View)(object)DrawingObjectReference;
+            // The ObjectType string decides the concrete type, so a mismatched type string throws
+            // InvalidCastException.
+            View ViewReference = (View)DrawingObjectReference;
             return new(DrawingObjectReference.ObjectType, $"{State} {Name} {Preposition} {ViewReference.SheetName}.");
         }
 
         if (DrawingObjectReference.ObjectType == "block instance")
         {
-            BlockInstance BlockInstanceReference = (BlockInstance)(object)DrawingObjectReference;
+            BlockInstance BlockInstanceReference = (BlockInstance)DrawingObjectReference;
             string Identifier = $"{State} {Name} {Preposition} {BlockInstanceReference.SheetName}.";
 
             if (Application.SummaryInstances.ContainsKey(Identifier))
@@ -39,7 +39,7 @@ public class DiffObject
             return new(DrawingObjectReference.ObjectType, Identifier);
         }
 
-        Annotation AnnotationReference = (Annotation)(object)DrawingObjectReference;
+        Annotation AnnotationReference = (Annotation)DrawingObjectReference;
         // Annotations placed directly on a sheet name only the sheet. Others also name their
         // owner, so the summary keys of the two cases never collide.
         string Id = AnnotationReference.Owner == "drawing sheet" ? $"{State} {Name} {Preposition} {AnnotationReference.SheetName}." :
@@ -79,8 +79,8 @@ public class DiffObject
     public void Add(DiffObject DiffObjectReference)
     {
         // Members are merged with Add, which throws if a key already exists in this object.
-        foreach (KeyValuePair<string, Diff> KeyValuePair in DiffObjectReference.Members)
-            Members.Add(KeyValuePair.Key, KeyValuePair.Value);
+        foreach (KeyValuePair<string, Diff> Member in DiffObjectReference.Members)
+            Members.Add(Member.Key, Member.Value);
         
         if (Changes == string.Empty)
             Changes = DiffObjectReference.Changes;

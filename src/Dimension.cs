@@ -157,8 +157,7 @@ namespace DiffTool
                 }
 
                 // Get the text before the dimension
-                string FormattedText;
-                FormattedText = string.Empty;
+                string FormattedText = string.Empty;
                 string RawText = Application.FormatString(DisplayDimensionReference.GetText(3));
                 if (!string.IsNullOrEmpty(RawText))
                 {
@@ -551,12 +550,12 @@ namespace DiffTool
                         continue;
                     }
                     Differences.Add(CurrentCallout.Key, CurrentCallout.Key.ToLower(), Name,
-                        (object)CurrentCallout.Value, Previous[CurrentCallout.Key]);
+                        CurrentCallout.Value, Previous[CurrentCallout.Key]);
                 }
                 else
                 {
                     Differences.Add(CurrentCallout.Key, CurrentCallout.Key.ToLower(), Name,
-                        (object)CurrentCallout.Value, null);
+                        CurrentCallout.Value, null);
                 }
             }
 
@@ -568,7 +567,7 @@ namespace DiffTool
                     // Keys present only in the previous dictionary are recorded with a null
                     // current value, the mirror image of the case above.
                     Differences.Add(PreviousCallout.Key, PreviousCallout.Key.ToLower(), Name,
-                        null, (object)PreviousCallout.Value);
+                        null, PreviousCallout.Value);
                 }
             }
 
