@@ -763,10 +763,10 @@ namespace DiffTool
       // through FormattedDefaultValue and Text instead.
       if (DefaultValue.GetType() == typeof(string))
       {
-        string myString = (string)DefaultValue;
-        string otherString = (string)DimensionValueReference.DefaultValue;
-        if (myString != otherString)
-          Result.Add("DefaultValue", "default value", Name, myString, otherString);
+        string CurrentString = (string)DefaultValue;
+        string PreviousString = (string)DimensionValueReference.DefaultValue;
+        if (CurrentString != PreviousString)
+          Result.Add("DefaultValue", "default value", Name, CurrentString, PreviousString);
       }
       if (OverrideValue != DimensionValueReference.OverrideValue)
         Result.Add("OverrideValue", "override value", Name, OverrideValue, DimensionValueReference.OverrideValue);
@@ -869,12 +869,12 @@ namespace DiffTool
         CalloutVariableReference.ToleranceType == (int)swTolType_e.swTolFITWITHTOL)
       {
         // Fit display style codes start at 1, while _FitToleranceDisplay starts at 0.
-        int num = CalloutVariableReference.FitDisplayStyle - 1;
-        if (num < 0 || num >= _FitToleranceDisplay.Length)
+        int FitDisplayIndex = CalloutVariableReference.FitDisplayStyle - 1;
+        if (FitDisplayIndex < 0 || FitDisplayIndex >= _FitToleranceDisplay.Length)
           throw new ApplicationDefinedException("DiffTool.DimensionValue.DimensionValue error code 0x2: Failed to get hole callout variable fit tolerance display.");
         HoleFitValue = CalloutVariableReference.HoleFit;
         ShaftFitValue = CalloutVariableReference.ShaftFit;
-        FitDisplayStyle = _FitToleranceDisplay[num];
+        FitDisplayStyle = _FitToleranceDisplay[FitDisplayIndex];
       }
 
       // Callouts have no dimension type, so Unknown is passed, and UsesLengthUnits treats it as
@@ -1004,9 +1004,9 @@ namespace DiffTool
       // dimensions and 24 for the rest, and a -1 there becomes 0 digits.
       if (GetPrimaryPrecision == -2) // Default
       {
-        int AngleType = DisplayDimensionReference.Type2 ==
+        int PrecisionPreference = DisplayDimensionReference.Type2 ==
             (int)swDimensionType_e.swAngularDimension ? 28 : 24;
-        GetPrimaryPrecision = Extension.GetUserPreferenceInteger(AngleType, _UserPreferenceDimensionOptions[DisplayDimensionReference.Type2]);
+        GetPrimaryPrecision = Extension.GetUserPreferenceInteger(PrecisionPreference, _UserPreferenceDimensionOptions[DisplayDimensionReference.Type2]);
         if (GetPrimaryPrecision == -1)
           GetPrimaryPrecision = 0;
       }
@@ -1021,13 +1021,13 @@ namespace DiffTool
       if (ToleranceType == (int)swTolType_e.swTolBILAT || ToleranceType == (int)swTolType_e.swTolLIMIT
           || ToleranceType == (int)swTolType_e.swTolSYMMETRIC)
       {
-        int AngleType = DisplayDimensionReference.Type2 ==
+        int PrecisionPreference = DisplayDimensionReference.Type2 ==
             (int)swDimensionType_e.swAngularDimension ? 29 : 25;
         // -3 and -2 make the tolerance precision follow the primary precision.
-        int ToleranceUnits = Extension.GetUserPreferenceInteger(AngleType, 0);
-        if (ToleranceUnits == -3 || ToleranceUnits == -2)
-          ToleranceUnits = GetPrimaryPrecision;
-        TolerancePrecision = ToleranceUnits;
+        int ToleranceDecimals = Extension.GetUserPreferenceInteger(PrecisionPreference, 0);
+        if (ToleranceDecimals == -3 || ToleranceDecimals == -2)
+          ToleranceDecimals = GetPrimaryPrecision;
+        TolerancePrecision = ToleranceDecimals;
 
         double ToleranceValue;
         // Each bound is set only when the call returns 0; otherwise it keeps its earlier value.
@@ -1041,10 +1041,10 @@ namespace DiffTool
       {
         HoleFitValue = Tolerance.GetHoleFitValue();
         ShaftFitValue = Tolerance.GetShaftFitValue();
-        int num = Tolerance.FitDisplayStyle - 1;
-        if (num < 0 || num >= _FitToleranceDisplay.Length)
+        int FitDisplayIndex = Tolerance.FitDisplayStyle - 1;
+        if (FitDisplayIndex < 0 || FitDisplayIndex >= _FitToleranceDisplay.Length)
           throw new ApplicationDefinedException("DiffTool.DimensionValue.DimensionValue error code 0x8: Failed to get fit tolerance display.");
-        FitDisplayStyle = _FitToleranceDisplay[num];
+        FitDisplayStyle = _FitToleranceDisplay[FitDisplayIndex];
       }
       // Format reads every field set above, so it must stay the last step of construction.
       Format(Extension, DisplayDimensionReference.Type2);
