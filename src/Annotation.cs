@@ -20,47 +20,45 @@ namespace DiffTool
         /// </summary>
         public override DiffObject Compare(DrawingObject DrawingObjectReference, string Name, bool IsVerbose)
         {
-            Annotation
-                A = (Annotation)DrawingObjectReference;
-            DiffObject
-                D = new DiffObject(nameof(Annotation));
-            if (SheetName != A.SheetName)
+            Annotation Previous = (Annotation)DrawingObjectReference;
+            DiffObject Result = new DiffObject(nameof(Annotation));
+            if (SheetName != Previous.SheetName)
             {
-                D.Add(nameof(SheetName), "sheet Name", Name, SheetName, A.SheetName);
+                Result.Add(nameof(SheetName), "sheet Name", Name, SheetName, Previous.SheetName);
             }
-            if (Owner != A.Owner)
+            if (Owner != Previous.Owner)
             {
-                D.Add(nameof(Owner), "owner", Name, Owner, A.Owner);
+                Result.Add(nameof(Owner), "owner", Name, Owner, Previous.Owner);
             }
-            if (Layer != A.Layer)
+            if (Layer != Previous.Layer)
             {
-                D.Add(nameof(Layer), "layer", Name, Layer, A.Layer);
+                Result.Add(nameof(Layer), "layer", Name, Layer, Previous.Layer);
             }
-            if (Color != A.Color)
+            if (Color != Previous.Color)
             {
-                D.Add(nameof(Color), "color", Name, Color, A.Color);
+                Result.Add(nameof(Color), "color", Name, Color, Previous.Color);
             }
-            if (Visibility != A.Visibility)
+            if (Visibility != Previous.Visibility)
             {
-                D.Add(nameof(Visibility), "visibility", Name, Visibility, A.Visibility);
+                Result.Add(nameof(Visibility), "visibility", Name, Visibility, Previous.Visibility);
             }
-            if (MultiJogLeaderCount != A.MultiJogLeaderCount)
+            if (MultiJogLeaderCount != Previous.MultiJogLeaderCount)
             {
-                D.Add(nameof(MultiJogLeaderCount), "multi-jog leader count", Name, MultiJogLeaderCount, A.MultiJogLeaderCount);
+                Result.Add(nameof(MultiJogLeaderCount), "multi-jog leader count", Name, MultiJogLeaderCount, Previous.MultiJogLeaderCount);
             }
-            if (ArrowHeadCount != A.ArrowHeadCount)
+            if (ArrowHeadCount != Previous.ArrowHeadCount)
             {
-                D.Add(nameof(ArrowHeadCount), "arrowhead count", Name, ArrowHeadCount, A.ArrowHeadCount);
+                Result.Add(nameof(ArrowHeadCount), "arrowhead count", Name, ArrowHeadCount, Previous.ArrowHeadCount);
             }
-            if (LeaderCount != A.LeaderCount)
+            if (LeaderCount != Previous.LeaderCount)
             {
-                D.Add(nameof(LeaderCount), "leader count", Name, LeaderCount, A.LeaderCount);
+                Result.Add(nameof(LeaderCount), "leader count", Name, LeaderCount, Previous.LeaderCount);
             }
-            if (IsDangling != A.IsDangling)
+            if (IsDangling != Previous.IsDangling)
             {
-                D.Add(nameof(IsDangling), "dangling state", Name, IsDangling, A.IsDangling);
+                Result.Add(nameof(IsDangling), "dangling state", Name, IsDangling, Previous.IsDangling);
             }
-            return D;
+            return Result;
         }
         public static DrawingObject Resolve(SolidWorks.Interop.sldworks.SldWorks App, SolidWorks.Interop.sldworks.Annotation AnnotationReference, bool IsTitleBlockNote, string SheetName)
         {
@@ -98,9 +96,8 @@ namespace DiffTool
                 // For a view-owned annotation, Owner holds the view name, so moving an annotation
                 // between views shows up as an owner difference.
                 case _OwnerView:
-                    SolidWorks.Interop.sldworks.View
-                        V = (SolidWorks.Interop.sldworks.View)AnnotationReference.Owner;
-                    Owner = V.GetName2();
+                    SolidWorks.Interop.sldworks.View ViewReference = (SolidWorks.Interop.sldworks.View)AnnotationReference.Owner;
+                    Owner = ViewReference.GetName2();
                     break;
                 case _OwnerSheet:
                     Owner = "drawing sheet";

@@ -37,8 +37,8 @@ namespace DiffTool
             Name = Diff.SelectName(Name, "GTOL");
             DiffObject.Add(base.Compare(Object, Name, IsVerbose));
             // Frames are compared in order through SequenceEqual. GTOLFrame does not override
-            // Equals in the code shown, so this compares references, and two deserialized frame
-            // lists count as different unless they are the same instances.
+            // Equals, so this compares references, and two deserialized frame lists count as
+            // different unless they are the same instances.
             if (!Frames.SequenceEqual(Object.Frames))
             {
                 DiffObject.Add("Frames", "frames", Name, Frames, Object.Frames);

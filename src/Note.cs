@@ -159,20 +159,20 @@ namespace DiffTool
             // The third pass works on the symbols already built. Bullets and empty symbols are
             // skipped and do not reset the current level.
             var NumberingHierarchy = new Stack<Hierarchy>();
-            Hierarchy Tmp = null;
+            Hierarchy LastLevel = null;
             for (int i = 0; i < ParagraphList.Count; i++)
             {
                 if (ParagraphList[i].Symbol != string.Empty && ParagraphList[i].Symbol != "•")
                 {
-                    if (Tmp == null)
+                    if (LastLevel == null)
                     {
-                        Tmp = new Hierarchy(ParagraphList[i].FirstLineIndent, ParagraphList[i].Symbol);
+                        LastLevel = new Hierarchy(ParagraphList[i].FirstLineIndent, ParagraphList[i].Symbol);
                         continue;
                     }
                     // A deeper first-line indent makes the previous numbered paragraph the parent.
-                    if (ParagraphList[i].FirstLineIndent > Tmp.FirstLineIndent)
+                    if (ParagraphList[i].FirstLineIndent > LastLevel.FirstLineIndent)
                     {
-                        NumberingHierarchy.Push(Tmp);
+                        NumberingHierarchy.Push(LastLevel);
                     }
                     else
                     {
@@ -191,7 +191,7 @@ namespace DiffTool
                     }
                     // The prefixed symbol is stored as the last level, so a child pushed later
                     // inherits the whole chain.
-                    Tmp = new Hierarchy(ParagraphList[i].FirstLineIndent, ParagraphList[i].Symbol);
+                    LastLevel = new Hierarchy(ParagraphList[i].FirstLineIndent, ParagraphList[i].Symbol);
                 }
             }
         }

@@ -186,7 +186,7 @@ namespace DiffTool
         {
         }
 
-        public SurfaceFinish(SolidWorks.Interop.sldworks.Annotation AnnotationReference, string sheetName) : base(AnnotationReference, sheetName)
+        public SurfaceFinish(SolidWorks.Interop.sldworks.Annotation AnnotationReference, string SheetName) : base(AnnotationReference, SheetName)
         {
             SFSymbol Instance = (SFSymbol)AnnotationReference.GetSpecificAnnotation();
 
@@ -233,7 +233,7 @@ namespace DiffTool
                 throw new ApplicationDefinedException("DiffTool.SurfaceFinish.SurfaceFinish error code 0x2: Failed to get lay direction.");
             }
 
-            this.LayDirection = _LayDirections[Instance.GetDirectionOfLay()];
+            this.LayDirection = _LayDirections[Direction];
         }
     }
 }

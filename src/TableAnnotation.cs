@@ -178,13 +178,13 @@ namespace DiffTool
             this.TitleVisibility = Instance.TitleVisible ? "visible" : "hidden";
             this.Table = new List<string[]>();
 
-            for (int int_i = 0; int_i < Instance.RowCount; int_i++)
+            for (int i = 0; i < Instance.RowCount; i++)
             {
                 Table.Add(new string[Instance.ColumnCount]);
 
-                for (int int_j = 0; int_j < Instance.ColumnCount; int_j++)
+                for (int j = 0; j < Instance.ColumnCount; j++)
                 {
-                    Table[int_i][int_j] = Application.FormatString(Instance[int_i, int_j]);
+                    Table[i][j] = Application.FormatString(Instance[i, j]);
                 }
             }
         }

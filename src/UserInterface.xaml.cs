@@ -41,7 +41,7 @@ namespace DiffTool
         /// Enter closes the window, then applies Input as the new name. Escape closes the window
         /// without renaming.
         /// </summary>
-        private async void OnKeyDownEvent(object Sender, KeyEventArgs EventArgs)
+        private void OnKeyDownEvent(object Sender, KeyEventArgs EventArgs)
         {
             if (EventArgs.Key == Key.Enter)
             {

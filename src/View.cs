@@ -242,25 +242,25 @@ namespace DiffTool
         {
             // The shift by one aligns the view type with the zero-based table. A type of 0 fails
             // the range check.
-            int View_Type = ViewReference.Type - 1;
+            int TypeIndex = ViewReference.Type - 1;
 
-            if (View_Type < 0 || View_Type >= _Types.Length)
+            if (TypeIndex < 0 || TypeIndex >= _Types.Length)
             {
                 throw new ApplicationDefinedException("DiffTool.View.View error code 0x1: Failed to get type.");
             }
 
-            int View_DisplayMode = ViewReference.GetDisplayMode2() + 1;
+            int DisplayModeIndex = ViewReference.GetDisplayMode2() + 1;
 
-            if (View_DisplayMode < 0 || View_DisplayMode >= _DisplayModes.Length)
+            if (DisplayModeIndex < 0 || DisplayModeIndex >= _DisplayModes.Length)
             {
                 throw new ApplicationDefinedException("DiffTool.View.View error code 0x2: Failed to get display mode.");
             }
 
             this.SheetName = SheetName;
-            this.Type = _Types[View_Type];
+            this.Type = _Types[TypeIndex];
             this.ReferencedConfiguration = ViewReference.ReferencedConfiguration;
             this.Orientation = ViewReference.GetOrientationName();
-            this.DisplayMode = _DisplayModes[View_DisplayMode];
+            this.DisplayMode = _DisplayModes[DisplayModeIndex];
             // The unit suffix depends on whether UTF-16 symbols are enabled for "Modifying", so a
             // change to that setting alone changes the Angle text.
             string Degrees = Application.UsesUTF16Symbols("Modifying") ? "°" : "degrees";
