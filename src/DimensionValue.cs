@@ -403,8 +403,8 @@ namespace DiffTool
     /// <returns>True if the dimension uses length units, false otherwise.</returns>
     private bool UsesLengthUnits(int Type)
     {
-      // Codes are DisplayDimension.Type2 values and index DimensionTypes. Angular (3), arc length
-      // (10) and chamfer (13) are not length-based here. Unknown also counts as length, which the
+      // Codes are DisplayDimension.Type2 values and index DimensionTypes. Angular (3), chamfer (10)
+      // and scalar (13) are not length-based here. Unknown also counts as length, which the
       // callout constructor relies on when it calls Format.
       switch (Type)
       {
