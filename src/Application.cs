@@ -887,8 +887,7 @@ namespace DiffTool
             // produced by an earlier one.
             foreach (KeyValuePair<string,SymbolFormatter> Symbol in Formatter)
             {
-                SymbolFormatter Formatter = Symbol.Value;
-                foreach (KeyValuePair<string, string[]> Replace in Formatter.Symbols)
+                foreach (KeyValuePair<string, string[]> Replace in Symbol.Value.Symbols)
                 {
                     // Each symbol entry must hold exactly two strings, read by StringType.UTF16
                     // and StringType.ASCII. Any other length throws before any more replacements

@@ -204,12 +204,12 @@ public class Diff
 
     private List<Diff[]> InitList(int Rows, int Columns)
     {
-        List<Diff[]> List = new List<Diff[]>();
+        List<Diff[]> Table = new List<Diff[]>();
 
         for (int i = 0; i < Rows; i++)
-            List.Add(new Diff[Columns]);
+            Table.Add(new Diff[Columns]);
 
-        return List;
+        return Table;
     }
 
     /// <summary>

@@ -36,11 +36,11 @@ namespace DiffTool
         {
             // Fixed-point output is a sign, the integer digits (309 at most for a double), a point,
             // then Digits decimals, so the buffer fits any finite value.
-            Span<byte> Span = stackalloc byte[Digits + 311];
+            Span<byte> Buffer = stackalloc byte[Digits + 311];
             // The TryFormat result is not checked. If formatting fails, BytesWritten is 0 and an
             // empty raw value is written, which Utf8JsonWriter rejects.
-            Utf8Formatter.TryFormat(Value, Span, out int BytesWritten, StandardFormat.Parse($"F{Digits}"));
-            ReadOnlySpan<byte> Slice = Span[..BytesWritten];
+            Utf8Formatter.TryFormat(Value, Buffer, out int BytesWritten, StandardFormat.Parse($"F{Digits}"));
+            ReadOnlySpan<byte> Slice = Buffer[..BytesWritten];
             // Writing raw bytes keeps the fixed "F15" form, for example 0.5 becomes
             // 0.500000000000000, instead of the serializer's shortest round-trip form.
             Writer.WriteRawValue(Slice);
